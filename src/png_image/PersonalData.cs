@@ -167,8 +167,13 @@ namespace kadai
 
 			if ((saveFileDialog1.ShowDialog() == DialogResult.OK)) {
 				XmlDocument document_sum = new XmlDocument();
-				sumAction(document_sum);
-				document_sum.Save(saveFileDialog1.FileName);
+				try {
+					sumAction(document_sum);
+					document_sum.Save(saveFileDialog1.FileName);
+				} catch (Exception ex) {
+					//集計できないとき（フォルダが無い、XMLファイルが無いなど）は保存しない
+					MessageBox.Show("集計できませんでした。" + Environment.NewLine + ex.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				}
 			}
 
 			saveFileDialog1.Dispose();

@@ -50,6 +50,14 @@ namespace kadai.Tests
 			return dialog => Find<Button>(dialog).First(b => b.Text == button).PerformClick();
 		}
 
+		private static Action<Form> SaveAs(string file)
+		{
+			return dialog => {
+				Find<ComboBox>(dialog).First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+				Click("Save")(dialog);
+			};
+		}
+
 		[Fact]
 		public void FolderButtonPutsChosenFolderIntoPathBoxOnOkOnly()
 		{
@@ -72,20 +80,26 @@ namespace kadai.Tests
 		public void SumButtonMergesMembersOfEveryXmlFileUnderFolder()
 		{
 			Directory.CreateDirectory(Path.Combine(folder, "sub"));
+			string saved = Path.Combine(folder, "sum.xml");
+			foreach (string empty in new[] { "", folder }) {
+				form.Controls["TxtFilePath"].Text = empty;
+				answers.Enqueue(SaveAs(saved));
+				answers.Enqueue(Click("OK"));
+				((Button)form.Controls["BtnSum"]).PerformClick();
+				Assert.False(File.Exists(saved));
+			}
+			Assert.Equal(new[] { "保存先のファイルを指定してください。", "エラー", "保存先のファイルを指定してください。", "エラー" }, asked);
+
 			File.WriteAllText(Path.Combine(folder, "a.xml"), "<Members><Member>A</Member></Members>");
 			File.WriteAllText(Path.Combine(folder, "sub", "b.xml"), "<Members><Member>B</Member><Member>C</Member></Members>");
 			File.WriteAllText(Path.Combine(folder, "c.txt"), "<Members><Member>X</Member></Members>");
-			string saved = Path.Combine(folder, "sum.xml");
 			form.Controls["TxtFilePath"].Text = folder;
 
 			answers.Enqueue(Click("Cancel"));
 			((Button)form.Controls["BtnSum"]).PerformClick();
 			Assert.False(File.Exists(saved));
 
-			answers.Enqueue(dialog => {
-				Find<ComboBox>(dialog).First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = saved;
-				Click("Save")(dialog);
-			});
+			answers.Enqueue(SaveAs(saved));
 			((Button)form.Controls["BtnSum"]).PerformClick();
 			XmlDocument sum = new XmlDocument();
 			sum.Load(saved);
