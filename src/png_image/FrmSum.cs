@@ -165,7 +165,7 @@ namespace kadai
 			//ヘルプボタンボックスを表示する
 			saveFileDialog1.ShowHelp = true;
 
-			if ((saveFileDialog1.ShowDialog() == DialogResult.OK)) {
+			if (saveFileDialog1.ShowDialog() == DialogResult.OK) {
 				XmlDocument document_sum = new XmlDocument();
 				try {
 					sumAction(document_sum);
@@ -219,7 +219,7 @@ namespace kadai
 			folderBrowserDialog1.RootFolder = System.Environment.SpecialFolder.MyComputer;
 
 			//ダイアログを表示する
-			if ((folderBrowserDialog1.ShowDialog() == DialogResult.OK)) {
+			if (folderBrowserDialog1.ShowDialog() == DialogResult.OK) {
 				this.TxtFilePath.Text = folderBrowserDialog1.SelectedPath;
 			}
 
